@@ -206,8 +206,7 @@ namespace TouchPanelControls_CS_NET5
         }
 
         /// <summary>
-        /// Index of the last item from the construction list; ShowValue skips selection above it.
-        /// RenewalList does not update it.
+        /// Index of the last item in the list; ShowValue skips selection above it.
         /// </summary>
         private int MaxValue { get; set; }
 
@@ -542,6 +541,7 @@ namespace TouchPanelControls_CS_NET5
 
                 CbValue.Items.Clear();
                 CbValue.Items.AddRange(list);
+                MaxValue = list.Length - 1;
 
                 // If the old item is not in the new list, nothing is selected and _value keeps its
                 // old index.

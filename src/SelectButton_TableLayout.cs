@@ -203,25 +203,33 @@ namespace TouchPanelControls_CS_NET5 {
 
         public SelectButton_TableLayout(string labelText, TableLayoutPanel tlp, int column, int row) {
 
-            // Button texts come from Enum.GetNames, so the index is the position in that array,
-            // not the enum's numeric value.
-            if (typeof(T).IsEnum == false) {
-                //エラー
-                throw new InvalidOperationException("<T> is not enum.\r\n" + MessageHandling.MethodPlace(@"F:\Program_Studio\TouchPanelControls_CS\TouchPanelControls_CS_NET5\TouchPanelControls_CS_NET5\SelectButton_TableLayout.cs", 172, ".ctor"));
+            try {
+                // Button texts come from Enum.GetNames, so the index is the position in that array,
+                // not the enum's numeric value.
+                if (typeof(T).IsEnum == false) {
+                    //エラー
+                    throw new InvalidOperationException("<T> is not enum.\r\n" + MessageHandling.MethodPlace(@"F:\Program_Studio\TouchPanelControls_CS\TouchPanelControls_CS_NET5\TouchPanelControls_CS_NET5\SelectButton_TableLayout.cs", 172, ".ctor"));
+                }
+
+                string[] itemList = Enum.GetNames(typeof(T));
+
+                this.Init(labelText, tlp, column, row, itemList);
+            } catch (Exception exc) {
+                MessageHandling.ShowErrorMessage(exc);
             }
-
-            string[] itemList = Enum.GetNames(typeof(T));
-
-            this.Init(labelText, tlp, column, row, itemList);
         }
 
         public SelectButton_TableLayout(string labelText, TableLayoutPanel tlp, int column, int row, string[] strValues) {
-            // This overload accepts only T = string.
-            if (typeof(T) != typeof(string)) {
-                throw new InvalidOperationException("Mismatch between this constructor and the declaration.\r\n" + MessageHandling.MethodPlace(@"F:\Program_Studio\TouchPanelControls_CS\TouchPanelControls_CS_NET5\TouchPanelControls_CS_NET5\SelectButton_TableLayout.cs", 182, ".ctor"));
-            }
+            try {
+                // This overload accepts only T = string.
+                if (typeof(T) != typeof(string)) {
+                    throw new InvalidOperationException("Mismatch between this constructor and the declaration.\r\n" + MessageHandling.MethodPlace(@"F:\Program_Studio\TouchPanelControls_CS\TouchPanelControls_CS_NET5\TouchPanelControls_CS_NET5\SelectButton_TableLayout.cs", 182, ".ctor"));
+                }
 
-            this.Init(labelText, tlp, column, row, strValues);
+                this.Init(labelText, tlp, column, row, strValues);
+            } catch (Exception exc) {
+                MessageHandling.ShowErrorMessage(exc);
+            }
         }
         /// <summary>
         /// T is not checked here. The colour arrays are appended after Init and are used only when
