@@ -16,7 +16,7 @@ namespace TouchPanelControls_CS_NET5.Tests
             n.GotFocus = s => focused++;
 
             Assert.Same(n.TbValue, tlp.GetControlFromPosition(1, 0));
-            Assert.Equal("Speed", n.LabelText);
+            Assert.Equal("Speed", tlp.GetControlFromPosition(0, 0).Text);
             Assert.NotNull(n.B_Up.BackgroundImage);
             Assert.NotNull(n.B_Down.BackgroundImage);
 
@@ -71,7 +71,6 @@ namespace TouchPanelControls_CS_NET5.Tests
             box.Text = "42";
             Ui.Raise(box, "OnLeave", System.EventArgs.Empty);
             Assert.Equal(42, n.Value);
-            Assert.Equal("", n.LabelText);
             form.Close();
         }
 

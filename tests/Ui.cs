@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -56,7 +57,7 @@ namespace TouchPanelControls_CS_NET5.Tests
             System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
             closer.Tick += (s, e) =>
             {
-                foreach (Form f in new List<Form>(ApplicationOpenForms()))
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
                     FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
                     if (text != null && f.Visible && !f.InvokeRequired)
@@ -76,12 +77,6 @@ namespace TouchPanelControls_CS_NET5.Tests
                 closer.Stop();
             }
             return texts;
-        }
-
-        private static IEnumerable<Form> ApplicationOpenForms()
-        {
-            foreach (Form f in Application.OpenForms)
-                yield return f;
         }
     }
 }
