@@ -405,7 +405,7 @@ namespace TouchPanelControls_CS_NET5
                 // System.Timers raises Elapsed on a pool thread, so the change is marshalled to
                 // the UI thread through the button.
                 B_Down.Invoke(new MethodInvoker(()
-                    => Value += 1));
+                    => { if (tmDown.Enabled) Value += 1; }));
             }
             catch(Exception ex)
             {
@@ -467,7 +467,7 @@ namespace TouchPanelControls_CS_NET5
                 }
                 tmUp.Interval = 100;
                 B_Up.Invoke(new MethodInvoker(()
-                        => Value -= 1));
+                        => { if (tmUp.Enabled) Value -= 1; }));
             }
             catch (Exception ex)
             {
@@ -544,7 +544,8 @@ namespace TouchPanelControls_CS_NET5
                 MaxValue = list.Length - 1;
 
                 // If the old item is not in the new list, nothing is selected and _value keeps its
-                // old index.
+                // old index. A box with nothing selected, such as one built empty, is enabled or
+                // disabled by the new list as in Init, and shows the current Value.
                 if (Itemstr != "")
                 {
                     if (list.Contains(Itemstr))
@@ -553,6 +554,11 @@ namespace TouchPanelControls_CS_NET5
                         // Written directly so no callbacks are raised for a reload.
                         _value = CbValue.SelectedIndex;
                     }
+                }
+                else
+                {
+                    CbValue.Enabled = list.Length != 0;
+                    ShowValue();
                 }
             }
             catch (Exception ex)
@@ -677,9 +683,8 @@ namespace TouchPanelControls_CS_NET5
                     return;
                 }
 
-                // A scratch bitmap only to get a Graphics for measuring text; it is not disposed
-                // here.
-                Bitmap img = new Bitmap( 200, 200);
+                // A scratch bitmap only to get a Graphics for measuring text.
+                using Bitmap img = new Bitmap( 200, 200);
 
                 SizeF sf = new SizeF( 0f, 0f); 
                 using (Graphics grap = Graphics.FromImage(img))

@@ -55,8 +55,10 @@ namespace TouchPanelControls_CS_NET5
                 while (fTemp.Height < baseControl.ControlMaxHeight - gap)
                 {
                     fSize += (float)0.5;
+                    fTemp.Dispose();
                     fTemp = new Font(family, fSize);
                 }
+                fTemp.Dispose();
 
                 fSize -= (float)0.5;
 

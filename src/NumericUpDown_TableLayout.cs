@@ -14,7 +14,7 @@ namespace TouchPanelControls_CS_NET5
         public double Value { get => _value;
             set
             {
-                if(value > Maximum)
+                if(value >= Maximum)
                 {
                     _value = Maximum;
                 }
@@ -25,8 +25,9 @@ namespace TouchPanelControls_CS_NET5
                 else { 
                     // Snaps to the nearest step counted from Minimum, so with Minimum -1000000,
                     // Increment 0.5 and input 3.3, the value becomes 3.5. A value lying exactly on
-                    // Maximum or Minimum is kept as it is.
-                    _value = Math.Round((value - Minimum) / Increment) * Increment + Minimum;
+                    // Maximum or Minimum is kept as it is, and a step above Maximum gives Maximum.
+                    // decimal keeps a step such as 0.1 from a large Minimum free of rounding error.
+                    _value = Math.Min((double)(Math.Round(((decimal)value - (decimal)Minimum) / (decimal)Increment) * (decimal)Increment + (decimal)Minimum), Maximum);
                 }
                 ShowValue();
 
@@ -307,7 +308,7 @@ namespace TouchPanelControls_CS_NET5
                 tmDown.Interval = 100;
                 // System.Timers.Timer raises Elapsed on a pool thread, so the step is marshalled
                 // to the UI thread through the button.
-                B_Down.Invoke(new MethodInvoker(() => { Value -= Increment; }));
+                B_Down.Invoke(new MethodInvoker(() => { if (tmDown.Enabled) Value -= Increment; }));
             }
             catch(Exception ex)
             {
@@ -333,7 +334,7 @@ namespace TouchPanelControls_CS_NET5
                     tmDown.Stop();
 
                 tmUp.Interval = 100;
-                B_Up.Invoke(new MethodInvoker(() => { Value += Increment; }));
+                B_Up.Invoke(new MethodInvoker(() => { if (tmUp.Enabled) Value += Increment; }));
             }
             catch(Exception ex)
             {

@@ -394,7 +394,7 @@ namespace TouchPanelControls_CS_NET5 {
 
                 //画像のインスタンスを生成する。MeasureString()するのに必要。
 
-                Bitmap img = new Bitmap(200, 200);
+                using Bitmap img = new Bitmap(200, 200);
                 SizeF stringSize = new SizeF(0, 0);
 
                 Font box = null;
@@ -406,6 +406,7 @@ namespace TouchPanelControls_CS_NET5 {
                     while (stringSize.Width < this.BtSelector[0].Width - 20 && 
                            stringSize.Height < this.BtSelector[0].Height - 10) 
                     {
+                        box?.Dispose();
                         box = new Font(fontFamily, val, FontStyle.Regular, GraphicsUnit.Point);
                         stringSize = g.MeasureString(sample, box);
 

@@ -56,6 +56,11 @@ namespace TouchPanelControls_CS_NET5.Tests
             Assert.Equal(1, c.Value);
             c.Value = 3;
             Assert.Equal("d", c.CbValue.SelectedItem);
+
+            ComboBox_TableLayout<string> empty = new ComboBox_TableLayout<string>("Empty", tlp, 0, 1, new string[0]);
+            empty.RenewalList(new[] { "p", "q" });
+            Assert.True(empty.CbValue.Enabled);
+            Assert.Equal("p", empty.CbValue.SelectedItem);
             form.Close();
         }
 

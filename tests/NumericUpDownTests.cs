@@ -84,6 +84,11 @@ namespace TouchPanelControls_CS_NET5.Tests
             Assert.Equal(1.5, n.Value);
             n.Value = 9;
             Assert.Equal(2, n.Value);
+            n.Maximum = 1.8;
+            n.Value = 1.76;
+            Assert.Equal(1.8, n.Value);
+            n.Value = 1.8;
+            Assert.Equal(1.8, n.Value);
             Ui.Press(n.B_Down);
             Ui.Release(n.B_Down);
             n.Value = -5;
