@@ -208,7 +208,7 @@ namespace TouchPanelControls_CS_NET5 {
                 // not the enum's numeric value.
                 if (typeof(T).IsEnum == false) {
                     //エラー
-                    throw new InvalidOperationException("<T> is not enum.\r\n" + MessageHandling.MethodPlace(@"F:\Program_Studio\TouchPanelControls_CS\TouchPanelControls_CS_NET5\TouchPanelControls_CS_NET5\SelectButton_TableLayout.cs", 172, ".ctor"));
+                    throw new InvalidOperationException("<T> is not enum.\r\n" + MessageHandling.MethodPlace());
                 }
 
                 string[] itemList = Enum.GetNames(typeof(T));
@@ -223,7 +223,7 @@ namespace TouchPanelControls_CS_NET5 {
             try {
                 // This overload accepts only T = string.
                 if (typeof(T) != typeof(string)) {
-                    throw new InvalidOperationException("Mismatch between this constructor and the declaration.\r\n" + MessageHandling.MethodPlace(@"F:\Program_Studio\TouchPanelControls_CS\TouchPanelControls_CS_NET5\TouchPanelControls_CS_NET5\SelectButton_TableLayout.cs", 182, ".ctor"));
+                    throw new InvalidOperationException("Mismatch between this constructor and the declaration.\r\n" + MessageHandling.MethodPlace());
                 }
 
                 this.Init(labelText, tlp, column, row, strValues);
@@ -316,7 +316,7 @@ namespace TouchPanelControls_CS_NET5 {
                 this.ColumnIndex = column;
                 this.RowIndex = row;
             } catch(Exception exc) {
-                MessageHandling.ShowErrorMessage(exc, @"F:\Program_Studio\TouchPanelControls_CS\TouchPanelControls_CS_NET5\TouchPanelControls_CS_NET5\SelectButton_TableLayout.cs", 241, "Init");
+                MessageHandling.ShowErrorMessage(exc);
             }
         }
 
@@ -349,7 +349,7 @@ namespace TouchPanelControls_CS_NET5 {
                     }
                 }
             } catch (Exception exc) {
-                MessageHandling.ShowErrorMessage(exc, @"F:\Program_Studio\TouchPanelControls_CS\TouchPanelControls_CS_NET5\TouchPanelControls_CS_NET5\SelectButton_TableLayout.cs", 279, "ShowValue");
+                MessageHandling.ShowErrorMessage(exc);
             }
         }
 
@@ -424,7 +424,7 @@ namespace TouchPanelControls_CS_NET5 {
                 return;
 
             } catch(Exception exc) {
-                MessageHandling.ShowErrorMessage(exc, @"F:\Program_Studio\TouchPanelControls_CS\TouchPanelControls_CS_NET5\TouchPanelControls_CS_NET5\SelectButton_TableLayout.cs", 323, "AdjustButtonFonts");
+                MessageHandling.ShowErrorMessage(exc);
             }
         }
     }

@@ -73,7 +73,7 @@ namespace TouchPanelControls_CS_NET5 {
             try {
                 this.Value = ! this.Value;
             } catch (Exception exc) {
-                MessageHandling.ShowErrorMessage(exc, @"F:\Program_Studio\TouchPanelControls_CS\TouchPanelControls_CS_NET5\TouchPanelControls_CS_NET5\SwitchButton.cs", 73, "BSwitch_Click");
+                MessageHandling.ShowErrorMessage(exc);
             }
         }
 
@@ -98,7 +98,7 @@ namespace TouchPanelControls_CS_NET5 {
 
                 }
             } catch (Exception exc) {
-                MessageHandling.ShowErrorMessage(exc, @"F:\Program_Studio\TouchPanelControls_CS\TouchPanelControls_CS_NET5\TouchPanelControls_CS_NET5\SwitchButton.cs", 103, "ShowValue");
+                MessageHandling.ShowErrorMessage(exc);
             }
         }
     }
