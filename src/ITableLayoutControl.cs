@@ -54,13 +54,13 @@ namespace TouchPanelControls_CS_NET5
                 // size that fit. If 9 pt already does not fit, the result is 8.5.
                 while (fTemp.Height < baseControl.ControlMaxHeight - gap)
                 {
-                    fSize += (float)0.5;
+                    fSize += 0.5f;
                     fTemp.Dispose();
                     fTemp = new Font(family, fSize);
                 }
                 fTemp.Dispose();
 
-                fSize -= (float)0.5;
+                fSize -= 0.5f;
 
                 // baseControlへのフォント当て込みはインターフェイス経由とする
                 baseControl.Font = new Font(family, fSize);
