@@ -62,15 +62,15 @@ namespace TouchPanelControls_CS_NET5
                 {
                     // Negative indices wrap back from the end, e.g. -1 with 5 items gives 5 - 1 =
                     // 4 and -5 gives 0.
-                    int Temp = Math.Abs(valueInt) % CbValue.Items.Count;
+                    int remainder = Math.Abs(valueInt) % CbValue.Items.Count;
 
-                    if (Temp == 0)
+                    if (remainder == 0)
                     {
                         _value = 0;
                     }
                     else
                     {
-                        _value = CbValue.Items.Count - Temp;
+                        _value = CbValue.Items.Count - remainder;
                     }
                 }
                 else
@@ -116,15 +116,15 @@ namespace TouchPanelControls_CS_NET5
                 }
                 else if (valueInt < 0)
                 {
-                    int Temp = Math.Abs(valueInt) % CbValue.Items.Count;
+                    int remainder = Math.Abs(valueInt) % CbValue.Items.Count;
 
-                    if (Temp == 0)
+                    if (remainder == 0)
                     {
                         _value = 0;
                     }
                     else
                     {
-                        _value = CbValue.Items.Count - Temp;
+                        _value = CbValue.Items.Count - remainder;
                     }
                 }
                 else
@@ -550,7 +550,7 @@ namespace TouchPanelControls_CS_NET5
                 {
                     if (list.Contains(Itemstr))
                     {
-                        CbValue.SelectedIndex = Array.IndexOf(list, Itemstr!);
+                        CbValue.SelectedIndex = Array.IndexOf(list, Itemstr);
                         // Written directly so no callbacks are raised for a reload.
                         _value = CbValue.SelectedIndex;
                     }
@@ -668,15 +668,15 @@ namespace TouchPanelControls_CS_NET5
                     return;
                 }
 
-                string[] Lis = new string[CbValue.Items.Count];
+                string[] items = new string[CbValue.Items.Count];
 
-                for(int i = 0; i < Lis.Length; i++)
+                for(int i = 0; i < items.Length; i++)
                 {
-                    Lis[i] = CbValue.Items[i].ToString();
+                    items[i] = CbValue.Items[i].ToString();
                 }
 
                 // Longest by character count, which can differ from the widest when drawn.
-                string? MaxLenStr = Lis.OrderByDescending( l => l.Length).FirstOrDefault();
+                string? MaxLenStr = items.OrderByDescending( l => l.Length).FirstOrDefault();
 
                 if( MaxLenStr is null)
                 {

@@ -43,19 +43,19 @@ namespace TouchPanelControls_CS_NET5 {
                 // 1, -1 becomes 2 and -3 becomes 0. Convert.ToInt32 rounds halves to even first,
                 // so 1.5 gives 2 and 2.5 also gives 2.
                 if (valueInt > this.MaxValue) {
-                    int ballRemainder = valueInt % this.BtSelector.Count;
+                    int remainder = valueInt % this.BtSelector.Count;
 
-                    this._value = ballRemainder;
+                    this._value = remainder;
 
                 } else if(valueInt < 0) {
-                    int negativeBallRemainder = Math.Abs(valueInt) % this.BtSelector.Count;
+                    int negativeRemainder = Math.Abs(valueInt) % this.BtSelector.Count;
 
-                    if (negativeBallRemainder == 0) {
+                    if (negativeRemainder == 0) {
                         this._value = 0;
                     } else {
                         // Count minus the remainder maps -1 to the last item and keeps the result
                         // within 0..Count-1.
-                        this._value = this.BtSelector.Count - negativeBallRemainder;
+                        this._value = this.BtSelector.Count - negativeRemainder;
                     }
                 } else {
                     this._value = valueInt;
@@ -82,17 +82,17 @@ namespace TouchPanelControls_CS_NET5 {
                 int valueInt = Convert.ToInt32(value);
 
                 if (valueInt > this.MaxValue) {
-                    int ballRemainder = valueInt % this.BtSelector.Count;
+                    int remainder = valueInt % this.BtSelector.Count;
 
-                    this._value = ballRemainder;
+                    this._value = remainder;
 
                 } else if (valueInt < 0) {
-                    int negativeBallRemainder = Math.Abs(valueInt) % this.BtSelector.Count;
+                    int negativeRemainder = Math.Abs(valueInt) % this.BtSelector.Count;
 
-                    if (negativeBallRemainder == 0) {
+                    if (negativeRemainder == 0) {
                         this._value = 0;
                     } else {
-                        this._value = this.BtSelector.Count - negativeBallRemainder;
+                        this._value = this.BtSelector.Count - negativeRemainder;
                     }
                 } else {
                     this._value = valueInt;
@@ -388,7 +388,7 @@ namespace TouchPanelControls_CS_NET5 {
                 //この値でもアルファベットが表示しきれず ,"..."  と表示されてしまうことがあります。
                 //もしくは文字が小さすぎて見えないこともある。
 
-                float val = 10;
+                float fontSize = 10;
 
                 FontFamily fontFamily = this.Font.FontFamily;
 
@@ -397,27 +397,27 @@ namespace TouchPanelControls_CS_NET5 {
                 using Bitmap img = new Bitmap(200, 200);
                 SizeF stringSize = new SizeF(0, 0);
 
-                Font box = null;
+                Font font = null;
                 // The scratch bitmap exists only to supply a Graphics for MeasureString.
                 using (Graphics g = Graphics.FromImage(img)) {
-                    // box keeps the last size tried (10, 10.5, 11 …), which is the first one whose
+                    // font keeps the last size tried (10, 10.5, 11 …), which is the first one whose
                     // text met either limit. If the first button is 20 pixels wide or less, or 10
                     // high or less, the loop never runs and the fonts stay unchanged.
                     while (stringSize.Width < this.BtSelector[0].Width - 20 && 
                            stringSize.Height < this.BtSelector[0].Height - 10) 
                     {
-                        box?.Dispose();
-                        box = new Font(fontFamily, val, FontStyle.Regular, GraphicsUnit.Point);
-                        stringSize = g.MeasureString(sample, box);
+                        font?.Dispose();
+                        font = new Font(fontFamily, fontSize, FontStyle.Regular, GraphicsUnit.Point);
+                        stringSize = g.MeasureString(sample, font);
 
-                        val += 0.5f;
+                        fontSize += 0.5f;
                     }
                 }
 
                 //探したフォントで設定する。
-                if (box != null) {
+                if (font != null) {
                     foreach (var item in BtSelector) {
-                        item.Font = box;
+                        item.Font = font;
                     }
                 }
 
